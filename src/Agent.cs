@@ -55,8 +55,10 @@ public class Agent : IPrisatix
         started = false;
     }
 
-    public IWebRequestTiming GetWebRequestTiming(string requestTag, string url) =>
-        Capturing ? new WebRequestTiming(e => Record(e), requestTag, url) : new NullWebRequestTiming();
+    internal IWebRequestTiming Timing(Action<JsonObject> record, string requestTag, string url) =>
+        Capturing ? new WebRequestTiming(record, requestTag, url) : new NullWebRequestTiming();
+
+    public IWebRequestTiming GetWebRequestTiming(string requestTag, string url) => Timing(e => Record(e), requestTag, url);
 
     public string GetRequestTagHeader() => "x-prisatix";
 

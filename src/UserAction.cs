@@ -39,6 +39,5 @@ public class UserAction : IAction
 
     public void ReTagAction(string tag) => name = tag;
 
-    public IWebRequestTiming GetWebRequestTiming(string requestTag, string url) =>
-        agent.Capturing ? new WebRequestTiming(e => Add(e), requestTag, url) : new NullWebRequestTiming();
+    public IWebRequestTiming GetWebRequestTiming(string requestTag, string url) => agent.Timing(e => Add(e), requestTag, url);
 }
